@@ -1,0 +1,164 @@
+using Ninject;
+using Shopping_And_Bidding.Models;
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+
+namespace Shopping_And_Bidding.Controllers
+{
+    public class LoginController : Controller
+    {
+        // GET: Login
+        ILoginInterface log;
+        string message;
+        public ActionResult Login()
+        {
+            ViewBag.login = TempData["loginMessage"];
+            ViewBag.validated = TempData["Authenticated"];
+            ViewBag.Message = TempData["Message"];
+            return View();
+        }
+        public ActionResult Authenticate(string name, string password)
+        {
+            UserDataContext ctx = new UserDataContext();
+            foreach (var id in ctx.users.ToList())
+            {
+                if (id.name == name && id.password == password && id.role == 2)
+                {
+                    Session["user"] = id;
+                    Session["role"] = id.role;
+                    return RedirectToAction("Index", "User");
+                }
+
+                if (id.name == name && id.password == password && id.role == 1)
+                {
+                    Session["user"] = id;
+                    Session["role"] = id.role;
+                    return RedirectToAction("Index", "Admin");
+                }
+
+
+
+            }
+
+
+            TempData["Authenticated"] = false;
+            return RedirectToAction("Login");
+        }
+        [HttpPost]
+        public JsonResult userName(String name)
+        {
+            bool detail;
+            try
+            {
+                var userName = ctx.users.First(a => a.name == name);
+                detail = true;
+            }
+            catch
+            {
+                detail = false;
+            }
+            return Json(detail, JsonRequestBehavior.AllowGet);
+
+        }
+        public JsonResult CheckEmail(string email)
+        {
+            var user = ctx.users.FirstOrDefault(a => a.email == email);
+            if (user != null)
+            {
+                return Json(true, JsonRequestBehavior.AllowGet);
+            }
+            else
+            {
+                return Json(false, JsonRequestBehavior.AllowGet);
+            }
+
+
+        }
+        UserDataContext ctx = new UserDataContext();
+        public ActionResult Register()
+        {
+            
+            return View();
+
+        }
+
+        public ActionResult HomePage(HttpPostedFileBase file, user objt)
+        {
+            UserDataContext c = new UserDataContext();
+
+            if (ModelState.IsValid)
+            {
+                
+                objt.role = 0;
+                if (c.users.FirstOrDefault(x => x.email == objt.email || x.name == objt.name) != null)
+                {
+                    message = "Username or email Already in use........";
+                    ViewBag.print = message;
+                    return View("Register");
+                }
+                else
+                {
+                    message = null;
+                    Session["User"] = AddUser(file, objt);
+                    return RedirectToAction("Login", "Login");
+                }
+
+            }
+            else
+            {
+
+                return View("Register");
+            }
+        }
+        public ActionResult AddUser(HttpPostedFileBase file, user objt)
+        {
+            UserDataContext ctx = new Models.UserDataContext();
+            try
+            {
+
+                var emailId = ctx.users.First(a => a.email == objt.email || a.name == objt.name);
+                message = "Username or email Already in use........";
+                ViewBag.print = message;
+                return View("Register");
+
+            }
+            catch
+            {
+                if (file != null)
+                {
+                    string originalName = System.IO.Path.GetFileName(file.FileName);
+                    if (!MimeMapping.GetMimeMapping(originalName).StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                    {
+                        message = "Profile picture must be an image file........";
+                        ViewBag.print = message;
+                        return View("Register");
+                    }
+                    string pic = Guid.NewGuid().ToString("N") + System.IO.Path.GetExtension(originalName);
+                    string path = System.IO.Path.Combine(Server.MapPath("~/images/" + pic));
+
+                    file.SaveAs(path);
+                    user u = new user();
+                    u.name = objt.name;
+                    u.password = objt.password;
+                    u.email = objt.email;
+                    u.role = objt.role;
+                    u.DOB = objt.DOB;
+                    u.phone_no = objt.phone_no;
+                    u.image = pic;
+                    ctx.users.InsertOnSubmit(u);
+                    ctx.SubmitChanges();
+                }
+                return RedirectToAction("Login", "Login");
+
+
+            }
+        }
+        public ActionResult Logout()
+        {
+            Session["user"] = null;
+            return RedirectToAction("Index", "Home");
+        }
+    }
+}
