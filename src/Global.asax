@@ -1,0 +1,1 @@
+<%@ Application Inherits="Shopping_And_Bidding.MvcApplication" Language="C#" %>
