@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Mono.Data.Sqlite;
@@ -12,6 +11,7 @@ namespace Shopping_And_Bidding.Tests
     {
         static readonly string Root = "http://127.0.0.1:" + Environment.GetEnvironmentVariable("PORT") + "/";
         readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+        public string Name, Id;
 
         public string Get(string path)
         {
@@ -39,10 +39,24 @@ namespace Shopping_And_Bidding.Tests
             return Post("Login/Authenticate", null, "name", name, "password", password);
         }
 
+        // A new member through the quick sign-up, logged in.
+        public Site SignUp()
+        {
+            Name = Unique("member");
+            Post("Home/Addnew", null, "name", Name, "password", "pw", "email", Name + "@example.org");
+            LogIn(Name, "pw");
+            Id = Sql("SELECT Uid FROM users WHERE name = @p0", Name).ToString();
+            return this;
+        }
+
+        public static string FileOf(string folder, string name)
+        {
+            return Path.Combine(Environment.GetEnvironmentVariable("SITE"), folder, name);
+        }
+
         public static object Sql(string sql, params object[] values)
         {
-            string file = Path.Combine(Environment.GetEnvironmentVariable("SITE"), "App_Data", "ShoppingAndBidding.db");
-            using (var connection = new SqliteConnection("Data Source=" + file))
+            using (var connection = new SqliteConnection("Data Source=" + FileOf("App_Data", "ShoppingAndBidding.db")))
             using (var command = new SqliteCommand(sql, connection))
             {
                 connection.Open();

@@ -42,13 +42,13 @@ namespace Shopping_And_Bidding.Controllers
         {
             if (searchBy == "category")
             {
-                var posts = ctx.Posts.Where(x => x.Catagory.ToLower().Contains(search.ToLower()) || search == null).ToList();
+                var posts = ctx.Posts.Where(x => x.Catagory.ToLower().Contains((search ?? "").ToLower()) || search == null).ToList();
                 posts.Reverse();
                 return PartialView("SearchView", posts);
             }
             else if (searchBy == "title")
             {
-                var posts = ctx.Posts.Where(x => x.Title.ToLower().Contains(search.ToLower()) || search == null).ToList();
+                var posts = ctx.Posts.Where(x => x.Title.ToLower().Contains((search ?? "").ToLower()) || search == null).ToList();
                 posts.Reverse();
                 return PartialView("SearchView", posts);
             }
@@ -57,7 +57,7 @@ namespace Shopping_And_Bidding.Controllers
                 List<Post> posts1 = new List<Post>();
                 try
                 {
-                    posts1 = ctx.Posts.Where(x => (int.Parse(x.Price) <= int.Parse(search)) || search == null).ToList();
+                    posts1 = ctx.Posts.AsEnumerable().Where(x => (int.Parse(x.Price) <= int.Parse(search)) || search == null).ToList();
                     posts1.Reverse();
                 }
                 catch { }

@@ -101,8 +101,7 @@ namespace Shopping_And_Bidding.Controllers
                 else
                 {
                     message = null;
-                    Session["User"] = AddUser(file, objt);
-                    return RedirectToAction("Login", "Login");
+                    return AddUser(file, objt);
                 }
 
             }
