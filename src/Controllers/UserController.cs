@@ -64,7 +64,7 @@ namespace Shopping_And_Bidding.Controllers
             List<Post> p = new List<Post>();
             try
             {
-                p = ctx.Posts.Where(x => Int32.Parse(x.Price) <= Int32.Parse(search) || search == null).ToList();
+                p = ctx.Posts.AsEnumerable().Where(x => Int32.Parse(x.Price) <= Int32.Parse(search) || search == null).ToList();
                 p.Reverse();
                
             }
