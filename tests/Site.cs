@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace Shopping_And_Bidding.Tests
@@ -32,6 +33,13 @@ namespace Shopping_And_Bidding.Tests
             }
             HttpResponseMessage response = client.PostAsync(Root + path, form).Result;
             return response.Content.ReadAsStringAsync().Result;
+        }
+
+        // Presses a Delete button of the page: posts to path with the page's anti-forgery token.
+        public string Delete(string page, string path)
+        {
+            string token = Regex.Match(Get(page), "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)").Groups[1].Value;
+            return Post(path, null, "__RequestVerificationToken", token);
         }
 
         public string LogIn(string name, string password)

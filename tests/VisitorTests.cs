@@ -9,7 +9,7 @@ namespace Shopping_And_Bidding.Tests
         public void SearchFindsPostsByCategoryTitleAndHighestPrice()
         {
             string cheap = Site.Unique("cheap"), dear = Site.Unique("dear");
-            Site.Sql("INSERT INTO Posts (Title, Catagory, Price, user_id) VALUES (@p0, 'Laptop', '450', 1), (@p1, 'Fashion', '550', 1)", cheap, dear);
+            Site.Sql("INSERT INTO Posts (Title, Catagory, Price, user_id) VALUES (@p0, 'Laptop', '450', 1), (@p1, 'Fashion', '550', 1), ('no price', 'Mobile', '', 1)", cheap, dear);
             var site = new Site();
 
             Assert.Contains(cheap, site.Get("Home/Search?searchBy=category&search=LAPT"));
@@ -67,6 +67,8 @@ namespace Shopping_And_Bidding.Tests
 
             Assert.Contains("action=\"/Login/Authenticate\"", site.Post("Login/HomePage", "me.png", "name", name, "email", name + "@example.org", "password", "pw"));
             Assert.True(File.Exists(Site.FileOf("images", (string)Site.Sql("SELECT image FROM users WHERE name = @p0", name))));
+            site.Post("Login/AddUser", "me.png", "name", "direct" + name, "email", "direct" + name, "password", "pw");
+            Assert.Null(Site.Sql("SELECT Uid FROM users WHERE name = @p0", "direct" + name));
             Assert.Contains("<h2>Posts</h2>", site.Get(""));
         }
 
@@ -78,6 +80,7 @@ namespace Shopping_And_Bidding.Tests
 
             Assert.Contains("Username or email Already in use", site.Post("Login/HomePage", "me.png", "name", "admin", "email", name + "@example.org", "password", "pw"));
             Assert.Contains("Profile picture must be an image file", site.Post("Login/HomePage", "me.txt", "name", name, "email", name + "@example.org", "password", "pw"));
+            Assert.Contains("Profile picture must be an image file", site.Post("Login/HomePage", null, "name", name, "email", name + "@example.org", "password", "pw"));
             Assert.Null(Site.Sql("SELECT Uid FROM users WHERE name = @p0", name));
         }
 

@@ -122,6 +122,7 @@ namespace Shopping_And_Bidding.Controllers
             TempData["Message"] = "Added User SuccessFully";
             return RedirectToAction("Users", "Admin");
         }
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeleteUser(int id)
         {
             if (Session["user"] == null || (int)Session["role"] != 1)
@@ -165,7 +166,12 @@ namespace Shopping_And_Bidding.Controllers
             }
             if (file != null)
             {
-                var fileName = Path.GetFileName(file.FileName);
+                if (!MimeMapping.GetMimeMapping(file.FileName).StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                {
+                    TempData["Message"] = "Picture must be an image file........";
+                    return RedirectToAction("Product", "Admin");
+                }
+                var fileName = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName);
                 var path = Server.MapPath("~/images/" + fileName);
                 file.SaveAs(path);
 
@@ -237,6 +243,7 @@ namespace Shopping_And_Bidding.Controllers
 
 
         //Delete Product
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeleteProduct(int id)
         {
             if (Session["user"] == null || (int)Session["role"] != 1)
@@ -273,6 +280,7 @@ namespace Shopping_And_Bidding.Controllers
             return View(p);
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeletePost(int id)
         {
             if (Session["user"] == null || (int)Session["role"] != 1)
@@ -336,7 +344,12 @@ namespace Shopping_And_Bidding.Controllers
             }
             if (file != null)
             {
-                var fileName = Path.GetFileName(file.FileName);
+                if (!MimeMapping.GetMimeMapping(file.FileName).StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                {
+                    TempData["Message"] = "Picture must be an image file........";
+                    return RedirectToAction("Post", "Admin");
+                }
+                var fileName = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName);
                 var path = Server.MapPath("~/images/" + fileName);
                 file.SaveAs(path);
 

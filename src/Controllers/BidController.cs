@@ -13,9 +13,15 @@ namespace Shopping_And_Bidding.Controllers
         public void BidSave(int amount, int user_id, int post_id)
         {
 
+            if (Session["user"] == null)
+            {
+                TempData["loginMessage"] = "You must Login First";
+                Response.Redirect(Url.Action("Login", "Login"), false);
+                return;
+            }
             Bid b = new Bid();
             b.Amount = amount.ToString();
-            b.user_id = user_id;
+            b.user_id = ((user)Session["user"]).Uid;
             b.post_id = post_id;
             b.dateTime = DateTime.Now;
             ctx.Bids.InsertOnSubmit(b);

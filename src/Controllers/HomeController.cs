@@ -55,9 +55,10 @@ namespace Shopping_And_Bidding.Controllers
             else
             {
                 List<Post> posts1 = new List<Post>();
+                int price;
                 try
                 {
-                    posts1 = ctx.Posts.AsEnumerable().Where(x => (int.Parse(x.Price) <= int.Parse(search)) || search == null).ToList();
+                    posts1 = ctx.Posts.AsEnumerable().Where(x => (int.TryParse(x.Price, out price) && price <= int.Parse(search)) || search == null).ToList();
                     posts1.Reverse();
                 }
                 catch { }

@@ -111,6 +111,7 @@ namespace Shopping_And_Bidding.Controllers
                 return View("Register");
             }
         }
+        [NonAction]
         public ActionResult AddUser(HttpPostedFileBase file, user objt)
         {
             UserDataContext ctx = new Models.UserDataContext();
@@ -148,6 +149,12 @@ namespace Shopping_And_Bidding.Controllers
                     u.image = pic;
                     ctx.users.InsertOnSubmit(u);
                     ctx.SubmitChanges();
+                }
+                else
+                {
+                    message = "Profile picture must be an image file........";
+                    ViewBag.print = message;
+                    return View("Register");
                 }
                 return RedirectToAction("Login", "Login");
 

@@ -62,9 +62,10 @@ namespace Shopping_And_Bidding.Controllers
 
 
             List<Post> p = new List<Post>();
+            int price;
             try
             {
-                p = ctx.Posts.AsEnumerable().Where(x => Int32.Parse(x.Price) <= Int32.Parse(search) || search == null).ToList();
+                p = ctx.Posts.AsEnumerable().Where(x => (Int32.TryParse(x.Price, out price) && price <= Int32.Parse(search)) || search == null).ToList();
                 p.Reverse();
                
             }
@@ -86,7 +87,7 @@ namespace Shopping_And_Bidding.Controllers
                 TempData["loginMessage"] = "You must Login First";
                 return RedirectToAction("Login", "Login");
             }
-            user s = ctx.users.First(a => a.Uid == id);
+            user s = ctx.users.First(a => a.Uid == id && a.Uid == ((user)Session["user"]).Uid);
             return View(s);
         }
 
@@ -124,7 +125,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            user s = ctx.users.First(a => a.Uid == id);
+            user s = ctx.users.First(a => a.Uid == id && a.Uid == ((user)Session["user"]).Uid);
             return View(s);
         }
         public ActionResult Post()
@@ -170,10 +171,11 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            Post s = ctx.Posts.First(a => a.PtId == id);
+            Post s = ctx.Posts.First(a => a.PtId == id && a.user_id == ((user)Session["user"]).Uid);
             return View(s);
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeletePost(int id)
         {
 
@@ -185,7 +187,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            Post s = ctx.Posts.First(a => a.PtId == id);
+            Post s = ctx.Posts.First(a => a.PtId == id && a.user_id == ((user)Session["user"]).Uid);
             ctx.Posts.DeleteOnSubmit(s);
             ctx.SubmitChanges();
             return RedirectToAction("Post", "User");
@@ -219,7 +221,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            Post py = ctx.Posts.First(a => a.PtId == p.PtId);
+            Post py = ctx.Posts.First(a => a.PtId == p.PtId && a.user_id == ((user)Session["user"]).Uid);
 
             py.Title = p.Title;
             py.Catagory = p.Catagory;
@@ -242,6 +244,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
+            p.user_id = ((user)Session["user"]).Uid;
             ctx.Posts.InsertOnSubmit(p);
             ctx.SubmitChanges();
             TempData["Message"] = "Add Posted SuccessFully";
@@ -406,10 +409,17 @@ namespace Shopping_And_Bidding.Controllers
         {
 
 
+            if (Session["user"] == null)
+            {
+
+                TempData["loginMessage"] = "You must Login First";
+                return RedirectToAction("Login", "Login");
+            }
+
             cart ct = new cart();
             ct.Pname = Pname;
             ct.Price = Price;
-            ct.User_id = User_id;
+            ct.User_id = ((user)Session["user"]).Uid;
             ct.date = DateTime.Now;
             ctx.carts.InsertOnSubmit(ct);
             ctx.SubmitChanges();
@@ -420,7 +430,14 @@ namespace Shopping_And_Bidding.Controllers
         {
 
 
-            List<cart> ct = ctx.carts.Select(a => a).Where(b => b.User_id == id).ToList();
+            if (Session["user"] == null)
+            {
+
+                TempData["loginMessage"] = "You must Login First";
+                return RedirectToAction("Login", "Login");
+            }
+
+            List<cart> ct = ctx.carts.Select(a => a).Where(b => b.User_id == id && b.User_id == ((user)Session["user"]).Uid).ToList();
             return View(ct);
         }
 
@@ -435,7 +452,12 @@ namespace Shopping_And_Bidding.Controllers
             }
             if (file != null)
             {
-                string pic = System.IO.Path.GetFileName(file.FileName);
+                if (!MimeMapping.GetMimeMapping(file.FileName).StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                {
+                    TempData["Message"] = "Picture must be an image file........";
+                    return RedirectToAction("Post", "User");
+                }
+                string pic = Guid.NewGuid().ToString("N") + System.IO.Path.GetExtension(file.FileName);
 
                 string path = Server.MapPath("~/images/" + pic);
                 file.SaveAs(path);
@@ -445,7 +467,7 @@ namespace Shopping_And_Bidding.Controllers
                 pt.Catagory = Request.Form["Catagory"];
                 pt._Image = pic;
                 pt.Price = Request.Form["price"];
-                pt.user_id = p.user_id;
+                pt.user_id = ((user)Session["user"]).Uid;
                 pt.Datetime = p.Datetime;
                
                 
