@@ -57,8 +57,8 @@ namespace Shopping_And_Bidding.Controllers
                 TempData["loginMessage"] = "You must Login First with Admin Account";
                 return RedirectToAction("Login", "Login");
             }
-            user uu = ctx.users.First(a => a.Uid == id);
-            return View(uu);
+            user u = ctx.users.First(a => a.Uid == id);
+            return View(u);
         }
         public ActionResult Save(user s)
         {
@@ -87,8 +87,8 @@ namespace Shopping_And_Bidding.Controllers
                 return RedirectToAction("Login", "Login");
             }
             UserDataContext ctx = new UserDataContext();
-            user uu = ctx.users.First(a => a.Uid == id);
-            return View(uu);
+            user u = ctx.users.First(a => a.Uid == id);
+            return View(u);
         }
 
         public ActionResult  Users()
@@ -313,10 +313,10 @@ namespace Shopping_And_Bidding.Controllers
                 TempData["loginMessage"] = "You must Login First with Admin Account";
                 return RedirectToAction("Login", "Login");
             }
-            Post P = ctx.Posts.First(a => a.PtId == p.PtId);
-            P.Title = p.Title;
-            P.Catagory = p.Catagory;
-            P.Price = p.Price;
+            Post post = ctx.Posts.First(a => a.PtId == p.PtId);
+            post.Title = p.Title;
+            post.Catagory = p.Catagory;
+            post.Price = p.Price;
            
             ctx.SubmitChanges();
             return RedirectToAction("Post", "Admin");

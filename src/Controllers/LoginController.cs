@@ -22,19 +22,19 @@ namespace Shopping_And_Bidding.Controllers
         public ActionResult Authenticate(string name, string password)
         {
             UserDataContext ctx = new UserDataContext();
-            foreach (var id in ctx.users.ToList())
+            foreach (var u in ctx.users.ToList())
             {
-                if (id.name == name && id.password == password && id.role == 2)
+                if (u.name == name && u.password == password && u.role == 2)
                 {
-                    Session["user"] = id;
-                    Session["role"] = id.role;
+                    Session["user"] = u;
+                    Session["role"] = u.role;
                     return RedirectToAction("Index", "User");
                 }
 
-                if (id.name == name && id.password == password && id.role == 1)
+                if (u.name == name && u.password == password && u.role == 1)
                 {
-                    Session["user"] = id;
-                    Session["role"] = id.role;
+                    Session["user"] = u;
+                    Session["role"] = u.role;
                     return RedirectToAction("Index", "Admin");
                 }
 

@@ -13,9 +13,9 @@ namespace Shopping_And_Bidding.Controllers
 
         ILoginInterface repo;
         UserDataContext ctx = new UserDataContext();
-        public UserController(ILoginInterface user)
+        public UserController(ILoginInterface repository)
         {
-            repo = user;
+            repo = repository;
         }
 
 
@@ -221,12 +221,12 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            Post py = ctx.Posts.First(a => a.PtId == p.PtId && a.user_id == ((user)Session["user"]).Uid);
+            Post post = ctx.Posts.First(a => a.PtId == p.PtId && a.user_id == ((user)Session["user"]).Uid);
 
-            py.Title = p.Title;
-            py.Catagory = p.Catagory;
-            py._Image = p._Image;
-            py.Price = p.Price;
+            post.Title = p.Title;
+            post.Catagory = p.Catagory;
+            post._Image = p._Image;
+            post.Price = p.Price;
 
             ctx.SubmitChanges();
 

@@ -7,7 +7,7 @@ namespace Shopping_And_Bidding.Models
 
         user checkAlreadyExist(user obj);
         user checkUserExist(string name, string password);
-        bool IsName(string email);
+        bool IsName(string name);
         bool IsEmail(string email);
 
     }

@@ -16,9 +16,9 @@ namespace Shopping_And_Bidding.Models
             return ctx.users.FirstOrDefault(a => a.name == name && a.password == password);
         }
 
-        public bool IsName(string email)
+        public bool IsName(string name)
         {
-            return ctx.users.Any(a => a.name == email);
+            return ctx.users.Any(a => a.name == name);
         }
 
         public bool IsEmail(string email)
