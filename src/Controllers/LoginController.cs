@@ -11,7 +11,6 @@ namespace Shopping_And_Bidding.Controllers
     {
         // GET: Login
         ILoginInterface log;
-        string message;
         public ActionResult Login()
         {
             ViewBag.login = TempData["loginMessage"];
@@ -52,7 +51,7 @@ namespace Shopping_And_Bidding.Controllers
             bool detail;
             try
             {
-                var userName = ctx.users.First(a => a.name == name);
+                ctx.users.First(a => a.name == name);
                 detail = true;
             }
             catch
@@ -94,13 +93,11 @@ namespace Shopping_And_Bidding.Controllers
                 objt.role = 0;
                 if (c.users.FirstOrDefault(x => x.email == objt.email || x.name == objt.name) != null)
                 {
-                    message = "Username or email Already in use........";
-                    ViewBag.print = message;
+                    ViewBag.print = "Username or email Already in use........";
                     return View("Register");
                 }
                 else
                 {
-                    message = null;
                     return AddUser(file, objt);
                 }
 
@@ -118,9 +115,8 @@ namespace Shopping_And_Bidding.Controllers
             try
             {
 
-                var emailId = ctx.users.First(a => a.email == objt.email || a.name == objt.name);
-                message = "Username or email Already in use........";
-                ViewBag.print = message;
+                ctx.users.First(a => a.email == objt.email || a.name == objt.name);
+                ViewBag.print = "Username or email Already in use........";
                 return View("Register");
 
             }
@@ -131,12 +127,11 @@ namespace Shopping_And_Bidding.Controllers
                     string originalName = System.IO.Path.GetFileName(file.FileName);
                     if (!MimeMapping.GetMimeMapping(originalName).StartsWith("image/", StringComparison.OrdinalIgnoreCase))
                     {
-                        message = "Profile picture must be an image file........";
-                        ViewBag.print = message;
+                        ViewBag.print = "Profile picture must be an image file........";
                         return View("Register");
                     }
                     string pic = Guid.NewGuid().ToString("N") + System.IO.Path.GetExtension(originalName);
-                    string path = System.IO.Path.Combine(Server.MapPath("~/images/" + pic));
+                    string path = Server.MapPath("~/images/" + pic);
 
                     file.SaveAs(path);
                     user u = new user();
@@ -152,8 +147,7 @@ namespace Shopping_And_Bidding.Controllers
                 }
                 else
                 {
-                    message = "Profile picture must be an image file........";
-                    ViewBag.print = message;
+                    ViewBag.print = "Profile picture must be an image file........";
                     return View("Register");
                 }
                 return RedirectToAction("Login", "Login");
