@@ -86,7 +86,6 @@ namespace Shopping_And_Bidding.Controllers
                 TempData["loginMessage"] = "You must Login First with Admin Account";
                 return RedirectToAction("Login", "Login");
             }
-            UserDataContext ctx = new UserDataContext();
             user u = ctx.users.First(a => a.Uid == id);
             return View(u);
         }

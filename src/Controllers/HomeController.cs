@@ -15,8 +15,7 @@ namespace Shopping_And_Bidding.Controllers
             user u = (user)Session["user"];
             if ( Session["user"] == null)
             {
-                UserDataContext db = new UserDataContext();
-                var posts = db.Posts.Select(a => a).ToList();
+                var posts = ctx.Posts.Select(a => a).ToList();
                 posts.Reverse();
                 return View(posts);
             }
@@ -31,8 +30,7 @@ namespace Shopping_And_Bidding.Controllers
             else
             {
                 Session["user"] = null;
-                UserDataContext db = new UserDataContext();
-                var posts = db.Posts.ToList();
+                var posts = ctx.Posts.ToList();
                 return View(posts);
             }
           

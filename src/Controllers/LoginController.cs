@@ -20,7 +20,6 @@ namespace Shopping_And_Bidding.Controllers
         }
         public ActionResult Authenticate(string name, string password)
         {
-            UserDataContext ctx = new UserDataContext();
             foreach (var u in ctx.users.ToList())
             {
                 if (u.name == name && u.password == password && u.role == 2)
@@ -85,13 +84,11 @@ namespace Shopping_And_Bidding.Controllers
 
         public ActionResult HomePage(HttpPostedFileBase file, user objt)
         {
-            UserDataContext c = new UserDataContext();
-
             if (ModelState.IsValid)
             {
                 
                 objt.role = 0;
-                if (c.users.FirstOrDefault(x => x.email == objt.email || x.name == objt.name) != null)
+                if (ctx.users.FirstOrDefault(x => x.email == objt.email || x.name == objt.name) != null)
                 {
                     ViewBag.print = "Username or email Already in use........";
                     return View("Register");
@@ -111,7 +108,6 @@ namespace Shopping_And_Bidding.Controllers
         [NonAction]
         public ActionResult AddUser(HttpPostedFileBase file, user objt)
         {
-            UserDataContext ctx = new Models.UserDataContext();
             try
             {
 

@@ -29,7 +29,6 @@ namespace Shopping_And_Bidding.Controllers
                 return RedirectToAction("Login", "Login");
             }
 
-            ctx = new UserDataContext();
             List<Post> p = ctx.Posts.ToList();
             p.Reverse();
             return View(p);
