@@ -15,7 +15,7 @@ namespace Shopping_And_Bidding.Controllers
             user u = (user)Session["user"];
             if ( Session["user"] == null)
             {
-                var posts = ctx.Posts.Select(a => a).ToList();
+                var posts = ctx.Posts.ToList();
                 posts.Reverse();
                 return View(posts);
             }

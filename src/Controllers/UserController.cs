@@ -263,7 +263,7 @@ namespace Shopping_And_Bidding.Controllers
 
 
 
-            List<Post> p = ctx.Posts.Select(a => a).Where(b => b.Catagory == "Mobile").ToList();
+            List<Post> p = ctx.Posts.Where(b => b.Catagory == "Mobile").ToList();
             p.Reverse();
 
             return View(p);
@@ -282,7 +282,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            List<Post> p = ctx.Posts.Select(a => a).Where(b => b.Catagory == "Laptop").ToList();
+            List<Post> p = ctx.Posts.Where(b => b.Catagory == "Laptop").ToList();
 
             p.Reverse();
 
@@ -300,7 +300,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            List<Post> p = ctx.Posts.Select(a => a).Where(b => b.Catagory == "Electronic").ToList();
+            List<Post> p = ctx.Posts.Where(b => b.Catagory == "Electronic").ToList();
             p.Reverse();
 
             return View(p);
@@ -319,7 +319,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            List<Post> p = ctx.Posts.Select(a => a).Where(b => b.Catagory == "Fashion").ToList();
+            List<Post> p = ctx.Posts.Where(b => b.Catagory == "Fashion").ToList();
             p.Reverse();
 
             return View(p);
@@ -337,7 +337,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            List<Product> p = ctx.Products.Select(a => a).Where(b => b.Catagory == "Mobile").ToList();
+            List<Product> p = ctx.Products.Where(b => b.Catagory == "Mobile").ToList();
 
             p.Reverse();
 
@@ -357,7 +357,7 @@ namespace Shopping_And_Bidding.Controllers
 
 
 
-            List<Product> p = ctx.Products.Select(a => a).Where(b => b.Catagory == "Laptop").ToList();
+            List<Product> p = ctx.Products.Where(b => b.Catagory == "Laptop").ToList();
 
             p.Reverse();
 
@@ -376,7 +376,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            List<Product> p = ctx.Products.Select(a => a).Where(b => b.Catagory == "Electronic").ToList();
+            List<Product> p = ctx.Products.Where(b => b.Catagory == "Electronic").ToList();
 
             p.Reverse();
 
@@ -395,7 +395,7 @@ namespace Shopping_And_Bidding.Controllers
             }
 
 
-            List<Product> p = ctx.Products.Select(a => a).Where(b => b.Catagory == "Fashion").ToList();
+            List<Product> p = ctx.Products.Where(b => b.Catagory == "Fashion").ToList();
 
             p.Reverse();
 
@@ -436,7 +436,7 @@ namespace Shopping_And_Bidding.Controllers
                 return RedirectToAction("Login", "Login");
             }
 
-            List<cart> ct = ctx.carts.Select(a => a).Where(b => b.User_id == id && b.User_id == ((user)Session["user"]).Uid).ToList();
+            List<cart> ct = ctx.carts.Where(b => b.User_id == id && b.User_id == ((user)Session["user"]).Uid).ToList();
             return View(ct);
         }
 
